@@ -461,14 +461,17 @@ namespace ZenbeFen.WinForms.Configuration
             CConfigurationItemCollection pConfigItemCollection = null;
             string strItemCollectionName = string.Empty;
 
-            // Only the first attribute is checked, so Name must be written first. Otherwise the
-            // collection counts as unnamed.
+            // Name is looked for among all the attributes, whatever their order.
             if (xrConfig.MoveToFirstAttribute())
             {
-                if (xrConfig.LocalName == CAttribute.Name)
+                do
                 {
-                    strItemCollectionName = xrConfig.Value;
+                    if (xrConfig.LocalName == CAttribute.Name)
+                    {
+                        strItemCollectionName = xrConfig.Value;
+                    }
                 }
+                while (xrConfig.MoveToNextAttribute());
                 // Returns to the element so the Read below moves into its content.
                 xrConfig.MoveToElement();
             }
@@ -607,7 +610,7 @@ namespace ZenbeFen.WinForms.Configuration
                         else
                         {
                             throw new CConfigurationException(
-                                string.Format(_cstrErrorUbableParseItemValue, strValue, typeof(TypeCode).Name));
+                                string.Format(_cstrErrorUbableParseItemValue, strType, typeof(TypeCode).Name));
                         }
                     }
 
@@ -1005,8 +1008,14 @@ namespace ZenbeFen.WinForms.Configuration
                         else
                         {
                             // Anything without "#" is looked up by colour name. System colour
-                            // names are found the same way.
+                            // names are found the same way. FromName never returns Color.Empty,
+                            // so an unknown name is refused here.
                             clrValue = Color.FromName(strColor);
+                            if (!clrValue.IsKnownColor)
+                            {
+                                throw new CConfigurationException(
+                                    string.Format(_cstrErrorUbableParseItemValue, strColor, "Color"));
+                            }
                         }
                     }
                     catch (Exception pError)
