@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
+using System.Xml.Resolvers;
 using System.Xml.Schema;
 
 namespace ZenbeFen.WinForms.Configuration
@@ -152,11 +153,16 @@ namespace ZenbeFen.WinForms.Configuration
 
                     xrConfigXml = new XmlTextReader(strConfigFile) { XmlResolver = null };
                     // The validating reader pulls its nodes from the text reader, and all parsing
-                    // below goes through it. Its resolver is cleared as well.
+                    // below goes through it. A null resolver would keep the validator from
+                    // looking up the added schema, so it gets one that holds no URI, and nothing
+                    // outside the document is fetched.
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = null;
+                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
                     (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
                     (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    // The validator keeps the resolver that it was set up with; the text reader's
+                    // is cleared again, so the document is read as without a schema.
+                    (xrConfigXml as XmlTextReader).XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
@@ -238,10 +244,13 @@ namespace ZenbeFen.WinForms.Configuration
 
                     xrConfigXml = new XmlTextReader(stConfigFile) { XmlResolver = null };
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = null;
+                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
 
                     (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
                     (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    // The validator keeps the resolver that it was set up with; the text reader's
+                    // is cleared again, so the document is read as without a schema.
+                    (xrConfigXml as XmlTextReader).XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
@@ -326,10 +335,13 @@ namespace ZenbeFen.WinForms.Configuration
 
                     xrConfigXml = new XmlTextReader(trConfigFile) { XmlResolver = null };
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = null;
+                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
 
                     (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
                     (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    // The validator keeps the resolver that it was set up with; the text reader's
+                    // is cleared again, so the document is read as without a schema.
+                    (xrConfigXml as XmlTextReader).XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
