@@ -559,6 +559,15 @@ namespace ZenbeFen.WinForms.Configuration
                     }
                 }
             }
+            else
+            {
+                // An unnamed collection is dropped whole: its content is passed over up to its own
+                // end tag, so none of it lands in the collection around it.
+                int nDepth = xrConfig.Depth;
+                while (xrConfig.Read() && (xrConfig.NodeType != XmlNodeType.EndElement || xrConfig.Depth != nDepth))
+                {
+                }
+            }
 
             // Empty collections are discarded, so the caller never receives one.
             if (pConfigItemCollection != null && pConfigItemCollection.Count > 0)

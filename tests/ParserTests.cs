@@ -159,13 +159,18 @@ namespace ZenbeFen.WinForms.Configuration.Tests
         }
 
         [Fact]
-        public void NameTypeAndColourAreReadAsWritten()
+        public void CollectionNameTypeAndColourAreReadAsWritten()
         {
             CConfigurationItemCollection pMain = Assert.Single(Parse(
                 "<UIConfiguration xmlns='http://www.zenbefen.biz/2007/UIConfiguration'>" +
                 "<ItemCollection xmlns='http://www.zenbefen.biz/2007/UIConfiguration' Name='Main'>" +
                 "<Item Name='x' Value='1'/></ItemCollection></UIConfiguration>"));
             Assert.Equal("Main", pMain.Name);
+
+            pMain = Assert.Single(Parse(Document(
+                "<ItemCollection><Item Name='a' Value='1'/><ItemCollection Name='n'><Item Name='c' Value='3'/></ItemCollection>" +
+                "</ItemCollection><Item Name='b' Value='2'/>")));
+            Assert.Equal("b", ((CConfigurationItem)Assert.Single(pMain)).Name);
 
             CConfigurationException pError = Assert.Throws<CConfigurationException>(
                 () => Parse(Document("<Item Name='x' Type='int' Value='5'/>")));
