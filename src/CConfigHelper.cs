@@ -16,7 +16,7 @@ namespace ZenbeFen.WinForms.Configuration
 
         #region Public properties
 
-        public static string KnowConfigurationXmlNamespace
+        public static string KnownConfigurationXmlNamespace
         {
             get
             {
@@ -28,7 +28,7 @@ namespace ZenbeFen.WinForms.Configuration
         /// A literal T separates date and time, with a 24-hour clock and no fraction or offset,
         /// e.g. "yyyy-MM-ddTHH:mm:ss".
         /// </summary>
-        public static string KnowDateTimeFormat
+        public static string KnownDateTimeFormat
         {
             get
             {

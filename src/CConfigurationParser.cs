@@ -21,7 +21,7 @@ namespace ZenbeFen.WinForms.Configuration
 
         private static readonly string _cstrErrorFailedParseConfig = "Failed to parse configuration.";
 
-        private static readonly string _cstrErrorUbableParseItemValue = 
+        private static readonly string _cstrErrorUnableParseItemValue = 
             "Unable to parse the '{0}' string to a {1} value.";
 
         private static readonly string _cstrErrorNotSupportedItemType =
@@ -375,18 +375,18 @@ namespace ZenbeFen.WinForms.Configuration
         /// A match needs both the local name and the configuration namespace. The prefix does not
         /// matter.
         /// </summary>
-        private static bool IsKnowElement(XmlReader xrConfig, string strElementName)
+        private static bool IsKnownElement(XmlReader xrConfig, string strElementName)
         {
-            return xrConfig.LocalName == strElementName && IsKnowNamespace(xrConfig);
+            return xrConfig.LocalName == strElementName && IsKnownNamespace(xrConfig);
         }
 
         /// <summary>
         /// Namespace URIs are compared ignoring case, so a differently cased URI still counts.
         /// </summary>
-        private static bool IsKnowNamespace(XmlReader xrConfig)
+        private static bool IsKnownNamespace(XmlReader xrConfig)
         {
             return string.Compare(xrConfig.NamespaceURI, 
-                CConfigHelper.KnowConfigurationXmlNamespace, true) == 0;
+                CConfigHelper.KnownConfigurationXmlNamespace, true) == 0;
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace ZenbeFen.WinForms.Configuration
                     {
                         // A self-closing element has no end tag, so the inner loop would run on
                         // through the rest of the document looking for one.
-                        if (IsKnowElement(xrConfig, CElement.UIConfiguration) && !xrConfig.IsEmptyElement)
+                        if (IsKnownElement(xrConfig, CElement.UIConfiguration) && !xrConfig.IsEmptyElement)
                         {
                             ParseUIConfigurationElement(xrConfig, alConfigItems);
                         }
@@ -443,7 +443,7 @@ namespace ZenbeFen.WinForms.Configuration
                 {
                     // Self-closing collections are skipped for the same end-tag reason, and they
                     // could not hold items anyway.
-                    if (IsKnowElement(xrConfig, CElement.ItemCollection) && !xrConfig.IsEmptyElement)
+                    if (IsKnownElement(xrConfig, CElement.ItemCollection) && !xrConfig.IsEmptyElement)
                     {
                         CConfigurationItemCollection pConfigItemCollection = ParseItemCollectionElement(xrConfig);
                         // A null result means the collection had no name or no items, so it is
@@ -456,7 +456,7 @@ namespace ZenbeFen.WinForms.Configuration
                 }
                 else if (xrConfig.NodeType == XmlNodeType.EndElement)
                 {
-                    if (IsKnowElement(xrConfig, CElement.UIConfiguration))
+                    if (IsKnownElement(xrConfig, CElement.UIConfiguration))
                     {
                         break;
                     }
@@ -498,7 +498,7 @@ namespace ZenbeFen.WinForms.Configuration
                     {
                         // Elements from other namespaces, and unknown names in this one, add no
                         // item.
-                        if (IsKnowNamespace(xrConfig))
+                        if (IsKnownNamespace(xrConfig))
                         {
                             CConfigurationItem pConfigItem = null;
 
@@ -552,7 +552,7 @@ namespace ZenbeFen.WinForms.Configuration
                     }
                     else if (xrConfig.NodeType == XmlNodeType.EndElement)
                     {
-                        if (IsKnowElement(xrConfig, CElement.ItemCollection))
+                        if (IsKnownElement(xrConfig, CElement.ItemCollection))
                         {
                             break;
                         }
@@ -631,7 +631,7 @@ namespace ZenbeFen.WinForms.Configuration
                         else
                         {
                             throw new CConfigurationException(
-                                string.Format(_cstrErrorUbableParseItemValue, strType, typeof(TypeCode).Name));
+                                string.Format(_cstrErrorUnableParseItemValue, strType, typeof(TypeCode).Name));
                         }
                     }
 
@@ -658,7 +658,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "Byte"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "Byte"), pError);
                                 }
                                 break;
                             }
@@ -676,7 +676,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "Decimal"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "Decimal"), pError);
                                 }
                                 break;
                             }
@@ -695,7 +695,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "Int16"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "Int16"), pError);
                                 }
                                 break;
                             }
@@ -708,7 +708,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "Int32"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "Int32"), pError);
                                 }
                                 break;
                             }
@@ -721,7 +721,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "Int64"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "Int64"), pError);
                                 }
                                 break;
                             }
@@ -734,7 +734,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "SByte"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "SByte"), pError);
                                 }
                                 break;
                             }
@@ -759,7 +759,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "UInt16"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "UInt16"), pError);
                                 }
                                 break;
                             }
@@ -772,7 +772,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "UInt32"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "UInt32"), pError);
                                 }
                                 break;
                             }
@@ -785,7 +785,7 @@ namespace ZenbeFen.WinForms.Configuration
                                 catch (Exception pError)
                                 {
                                     throw new CConfigurationException(
-                                        string.Format(_cstrErrorUbableParseItemValue, strValue, "UInt64"), pError);
+                                        string.Format(_cstrErrorUnableParseItemValue, strValue, "UInt64"), pError);
                                 }
                                 break;
                             }
@@ -825,7 +825,7 @@ namespace ZenbeFen.WinForms.Configuration
                 default:
                     {
                         throw new CConfigurationException(
-                            string.Format(_cstrErrorUbableParseItemValue, strValue, "Boolean"));
+                            string.Format(_cstrErrorUnableParseItemValue, strValue, "Boolean"));
                     }
             }
         }
@@ -846,12 +846,12 @@ namespace ZenbeFen.WinForms.Configuration
             {
                 // Exact matching: fractional seconds, a zone, or any other layout fails.
                 return DateTime.ParseExact(strValueExt,
-                    CConfigHelper.KnowDateTimeFormat, DateTimeFormatInfo.InvariantInfo);
+                    CConfigHelper.KnownDateTimeFormat, DateTimeFormatInfo.InvariantInfo);
             }
             catch (Exception pError)
             {
                 throw new CConfigurationException(
-                    string.Format(_cstrErrorUbableParseItemValue, strValue, "DateTime"), pError);
+                    string.Format(_cstrErrorUnableParseItemValue, strValue, "DateTime"), pError);
             }
         }
 
@@ -887,7 +887,7 @@ namespace ZenbeFen.WinForms.Configuration
             catch (Exception pError)
             {
                 throw new CConfigurationException(
-                    string.Format(_cstrErrorUbableParseItemValue, strValue, "Double"), pError);
+                    string.Format(_cstrErrorUnableParseItemValue, strValue, "Double"), pError);
             }
         }
 
@@ -923,7 +923,7 @@ namespace ZenbeFen.WinForms.Configuration
             catch (Exception pError)
             {
                 throw new CConfigurationException(
-                    string.Format(_cstrErrorUbableParseItemValue, strValue, "Single"), pError);
+                    string.Format(_cstrErrorUnableParseItemValue, strValue, "Single"), pError);
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace ZenbeFen.WinForms.Configuration
                             else
                             {
                                 throw new CConfigurationException(
-                                    string.Format(_cstrErrorUbableParseItemValue, strColor, "Color"));
+                                    string.Format(_cstrErrorUnableParseItemValue, strColor, "Color"));
                             }
                         }
                         else
@@ -1035,14 +1035,14 @@ namespace ZenbeFen.WinForms.Configuration
                             if (!clrValue.IsKnownColor)
                             {
                                 throw new CConfigurationException(
-                                    string.Format(_cstrErrorUbableParseItemValue, strColor, "Color"));
+                                    string.Format(_cstrErrorUnableParseItemValue, strColor, "Color"));
                             }
                         }
                     }
                     catch (Exception pError)
                     {
                         throw new CConfigurationException(
-                            string.Format(_cstrErrorUbableParseItemValue, strColor, "Color"), pError);
+                            string.Format(_cstrErrorUnableParseItemValue, strColor, "Color"), pError);
                     }
 
                     // Only a resolved colour is stored, since CColorItem refuses Color.Empty.

@@ -166,11 +166,11 @@ namespace ZenbeFen.WinForms.Configuration
 			}
 
 			if (bLoaded) {
-				Assembly pAssemblt = System.Reflection.Assembly.LoadFrom(strAssembly, evdSecurityInfo);
-				if (pAssemblt != null) {
+				Assembly pAssembly = System.Reflection.Assembly.LoadFrom(strAssembly, evdSecurityInfo);
+				if (pAssembly != null) {
 					// Assembly.CreateInstance returns null when the class is not found. Exceptions
 					// from the constructor reach the caller.
-					objResult = pAssemblt.CreateInstance(this.Class, bIgnoreCase, enBindingFlags, pBinder, arrArgs, pCulture, arrActivationAttributes);
+					objResult = pAssembly.CreateInstance(this.Class, bIgnoreCase, enBindingFlags, pBinder, arrArgs, pCulture, arrActivationAttributes);
 				}
 			}
 			return objResult;
