@@ -155,8 +155,8 @@ namespace ZenbeFen.WinForms.Configuration
 					string strFilename = Path.GetFileName(strAssembly);
 					// The search folders are read only after the steps above fail. They are tried
 					// in array order, and the first folder holding the file wins.
-					foreach(string strSearchPaths in arrSearchPaths) {
-						strAssembly = Path.Combine(strSearchPaths, strFilename);
+					foreach(string strSearchPath in arrSearchPaths) {
+						strAssembly = Path.Combine(strSearchPath, strFilename);
 						if (File.Exists(strAssembly)) {
 							bLoaded = true;
 							break;

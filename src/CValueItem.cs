@@ -37,9 +37,9 @@ namespace ZenbeFen.WinForms.Configuration
 
 			// The type must match exactly, with no widening. An Int32 value given with
 			// TypeCode.Int64 is rejected. An enum value passes under its underlying type's code.
-			TypeCode enWrongTypeCode = Type.GetTypeCode(oValue.GetType());
-			if (enWrongTypeCode != enTypeCode) {
-				throw new ArgumentException(String.Format("The value has different type '{0}' as defined by enTypeCode parameter: '{1}'.", enTypeCode, enWrongTypeCode), "oValue");
+			TypeCode enValueTypeCode = Type.GetTypeCode(oValue.GetType());
+			if (enValueTypeCode != enTypeCode) {
+				throw new ArgumentException(String.Format("The value has different type '{0}' as defined by enTypeCode parameter: '{1}'.", enTypeCode, enValueTypeCode), "oValue");
 			}
 
 			_enTypeCode = enTypeCode;
