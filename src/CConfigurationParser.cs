@@ -139,7 +139,8 @@ namespace ZenbeFen.WinForms.Configuration
                     throw new ArgumentNullException("strConfigSchemaFile");
                 }
 
-                XmlReader xrConfigXml = null, xrValidatingReader = null;
+                XmlTextReader xrConfigXml = null;
+                XmlValidatingReader xrValidatingReader = null;
                 try
                 {
                     XmlSchema xsConfig = null;
@@ -157,12 +158,12 @@ namespace ZenbeFen.WinForms.Configuration
                     // looking up the added schema, so it gets one that holds no URI, and nothing
                     // outside the document is fetched.
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
-                    (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
-                    (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    xrValidatingReader.XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
+                    xrValidatingReader.Schemas.Add(xsConfig);
+                    xrValidatingReader.ValidationType = ValidationType.Schema;
                     // The validator keeps the resolver that it was set up with; the text reader's
                     // is cleared again, so the document is read as without a schema.
-                    (xrConfigXml as XmlTextReader).XmlResolver = null;
+                    xrConfigXml.XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
@@ -235,7 +236,8 @@ namespace ZenbeFen.WinForms.Configuration
                     throw new ArgumentNullException("stConfigSchemaFile");
                 }
 
-                XmlReader xrConfigXml = null, xrValidatingReader = null;
+                XmlTextReader xrConfigXml = null;
+                XmlValidatingReader xrValidatingReader = null;
                 try
                 {
                     // The schema must be read in full before the configuration reader is built,
@@ -244,13 +246,13 @@ namespace ZenbeFen.WinForms.Configuration
 
                     xrConfigXml = new XmlTextReader(stConfigFile) { XmlResolver = null };
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
+                    xrValidatingReader.XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
 
-                    (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
-                    (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    xrValidatingReader.Schemas.Add(xsConfig);
+                    xrValidatingReader.ValidationType = ValidationType.Schema;
                     // The validator keeps the resolver that it was set up with; the text reader's
                     // is cleared again, so the document is read as without a schema.
-                    (xrConfigXml as XmlTextReader).XmlResolver = null;
+                    xrConfigXml.XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
@@ -328,20 +330,21 @@ namespace ZenbeFen.WinForms.Configuration
                     throw new ArgumentNullException("trConfigSchemaFile");
                 }
 
-                XmlReader xrConfigXml = null, xrValidatingReader = null;
+                XmlTextReader xrConfigXml = null;
+                XmlValidatingReader xrValidatingReader = null;
                 try
                 {
                     XmlSchema xsConfig = XmlSchema.Read(trConfigSchemaFile, null);
 
                     xrConfigXml = new XmlTextReader(trConfigFile) { XmlResolver = null };
                     xrValidatingReader = new XmlValidatingReader(xrConfigXml);
-                    (xrValidatingReader as XmlValidatingReader).XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
+                    xrValidatingReader.XmlResolver = new XmlPreloadedResolver(XmlKnownDtds.None);
 
-                    (xrValidatingReader as XmlValidatingReader).Schemas.Add(xsConfig);
-                    (xrValidatingReader as XmlValidatingReader).ValidationType = ValidationType.Schema;
+                    xrValidatingReader.Schemas.Add(xsConfig);
+                    xrValidatingReader.ValidationType = ValidationType.Schema;
                     // The validator keeps the resolver that it was set up with; the text reader's
                     // is cleared again, so the document is read as without a schema.
-                    (xrConfigXml as XmlTextReader).XmlResolver = null;
+                    xrConfigXml.XmlResolver = null;
 
                     return Parse(xrValidatingReader);
                 }
