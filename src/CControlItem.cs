@@ -73,7 +73,7 @@ namespace ZenbeFen.WinForms.Configuration
 		{
 			// Ignores the case of the class name and passes no binder, arguments or culture, so
 			// the parameterless constructor is used.
-			return this.CreateInstance(arrSearchPaths, true, 0, null, null, null, null, null, null);
+			return this.CreateInstance(arrSearchPaths, true, BindingFlags.Default, null, null, null, null, null, null);
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace ZenbeFen.WinForms.Configuration
 		/// <returns>Reference to the created instance.</returns>
 		public object CreateInstance(string[] arrSearchPaths, object[] arrArgs)
 		{
-			return this.CreateInstance(arrSearchPaths, true, 0, null, arrArgs, null, null, null, null);
+			return this.CreateInstance(arrSearchPaths, true, BindingFlags.Default, null, arrArgs, null, null, null, null);
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace ZenbeFen.WinForms.Configuration
 		/// <returns>Reference to the created instance.</returns>
 		public object CreateInstance(string[] arrSearchPaths, bool bIgnoreCase, object[] arrArgs)
 		{
-			return this.CreateInstance(arrSearchPaths, bIgnoreCase, 0, null, arrArgs, null, null, null, null);
+			return this.CreateInstance(arrSearchPaths, bIgnoreCase, BindingFlags.Default, null, arrArgs, null, null, null, null);
 		}
 
 		/// <summary>
